@@ -1,0 +1,48 @@
+-- The schema the services reach: every table, view, sequence, function and procedure the code uses,
+-- with only the columns it uses. Each Oracle schema is a MariaDB database; loaded in Oracle mode by
+-- db/start.sh, which drops and recreates them all.
+DROP DATABASE IF EXISTS ts_global;          CREATE DATABASE ts_global;
+DROP DATABASE IF EXISTS ts_popedom;         CREATE DATABASE ts_popedom;
+DROP DATABASE IF EXISTS ts_bonus;           CREATE DATABASE ts_bonus;
+DROP DATABASE IF EXISTS ts_realtime;        CREATE DATABASE ts_realtime;
+DROP DATABASE IF EXISTS ts_js_week;         CREATE DATABASE ts_js_week;
+DROP DATABASE IF EXISTS veltenix_js_yshg;   CREATE DATABASE veltenix_js_yshg;
+DROP DATABASE IF EXISTS veltenix_zx;        CREATE DATABASE veltenix_zx;
+DROP DATABASE IF EXISTS dsys_extra;         CREATE DATABASE dsys_extra;
+DROP DATABASE IF EXISTS datatalk_cn;        CREATE DATABASE datatalk_cn;
+
+-- ts_popedom: users, organisations and roles of the sign-in and permission framework
+CREATE TABLE ts_popedom.base_user (
+  ID NUMBER(10) PRIMARY KEY,
+  CODE VARCHAR2(50),
+  USERNAME VARCHAR2(50),
+  USERPASSWORD VARCHAR2(100)
+);
+CREATE TABLE ts_popedom.base_organize (
+  ID NUMBER(10) PRIMARY KEY,
+  CODE VARCHAR2(50),
+  CATEGORY NUMBER(10),
+  SHOP_ID VARCHAR2(20)
+);
+CREATE TABLE ts_popedom.base_user_organize (
+  USERID NUMBER(10),
+  ORGANIZEID NUMBER(10)
+);
+CREATE TABLE ts_popedom.base_role (
+  ID NUMBER(10) PRIMARY KEY,
+  REALNAME VARCHAR2(50)
+);
+CREATE TABLE ts_popedom.base_user_role (
+  USERID NUMBER(10),
+  ROLEID NUMBER(10)
+);
+
+-- == UserManagement: logins, roles and member details ==
+
+-- == DIMP: bonus system year-months, member views, bonus, orders, error orders ==
+
+-- == DistributorCN / DistributorService: member tables, network, ranks, placement advice ==
+
+-- == DistributionManagement: change log ==
+
+-- == VELTENIX OrderServices: payments, sales, periods, nations, CRM ==
