@@ -37,6 +37,37 @@ CREATE TABLE ts_popedom.base_user_role (
   ROLEID NUMBER(10)
 );
 
+-- ts_global and ts_realtime member tables, read by several services
+CREATE TABLE ts_global.ts_global_dis_infmaster (
+  DISTRIBUTOR_ID VARCHAR2(20) PRIMARY KEY,
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  SPONSOR_ID VARCHAR2(20),
+  SPONSOR_NAME VARCHAR2(100),
+  PLACEMENT_ID VARCHAR2(20),
+  PLACEMENT_NAME VARCHAR2(100),
+  SHOP_ID VARCHAR2(20),
+  CUR_YEARMONTH VARCHAR2(6)
+);
+CREATE TABLE ts_global.ts_global_dis_calinformation (
+  DISTRIBUTOR_ID VARCHAR2(20) PRIMARY KEY,
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  SPONSOR_ID VARCHAR2(20),
+  XJ NUMBER(4),
+  NATION_ID VARCHAR2(10),
+  SHOP_ID VARCHAR2(20),
+  GJ VARCHAR2(10)
+);
+-- the members' live standing
+CREATE TABLE ts_realtime.rt_dis_calc (
+  DISTRIBUTOR_ID VARCHAR2(20) PRIMARY KEY,
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  XJ NUMBER(4),
+  XJ_RX NUMBER(4),
+  SPONSOR_ID VARCHAR2(20),
+  SPONSOR_NAME VARCHAR2(100),
+  SHOP_ID VARCHAR2(20)
+);
+
 -- == UserManagement: logins, roles and member details ==
 
 -- == DIMP: bonus system year-months, member views, bonus, orders, error orders ==
