@@ -46,7 +46,7 @@ namespace beltelio.ErrorOrder
 
         public ErrorOrderService()
         {
-            userSOAPHeader = new BravolorGC.userValidate();
+            userSOAPHeader = new userValidate();
         }
 
         /// <summary>
