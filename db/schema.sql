@@ -69,6 +69,109 @@ CREATE TABLE ts_realtime.rt_dis_calc (
 );
 
 -- == UserManagement: logins, roles and member details ==
+-- member details (the 44 columns of UserManagement.AddUserMsg_new)
+CREATE TABLE ts_global.ts_global_dis_infdetail (
+  DISTRIBUTOR_ID VARCHAR2(20) PRIMARY KEY,
+  TELEPHONE VARCHAR2(30),
+  MOBILE VARCHAR2(30),
+  EMAIL VARCHAR2(100),
+  POSTCODE VARCHAR2(10),
+  ADDRESS VARCHAR2(200),
+  BANK_PROVINCE VARCHAR2(50),
+  SIGNUP_DATE DATE,
+  FALLIN_DATE DATE,
+  ID_NUMBER VARCHAR2(30),
+  RACE VARCHAR2(20),
+  FAX VARCHAR2(30),
+  DRIVER_LICENSE_NUMBER VARCHAR2(30),
+  PASSPORT_NUMBER VARCHAR2(30),
+  BIRTHDAY DATE,
+  SPOUSE_ID VARCHAR2(30),
+  SPOUSE_NAME VARCHAR2(100),
+  SPOUSE_BIRTHDAY DATE,
+  POSTADDRESS VARCHAR2(200),
+  SEX VARCHAR2(2),
+  ADDRESS1 VARCHAR2(200),
+  BANK_CITY VARCHAR2(50),
+  AGE NUMBER(3),
+  INCOME VARCHAR2(20),
+  DEGREE VARCHAR2(20),
+  SPOUSE_VOCATION VARCHAR2(50),
+  SPOUSE_DEGREE VARCHAR2(20),
+  DISTRIBUTOR_VOCATION VARCHAR2(50),
+  SPOUSE_SEX VARCHAR2(2),
+  TAX_CODE VARCHAR2(30),
+  CUR_YEARMONTH VARCHAR2(6),
+  CREATED_BY VARCHAR2(50),
+  BANKACCOUNT VARCHAR2(50),
+  BANKNAME VARCHAR2(100),
+  CREATION_DATE DATE,
+  SIGNUP_STATE VARCHAR2(10),
+  GETCARD VARCHAR2(1),
+  PRIVATE_CERTIF VARCHAR2(50),
+  LEGAL_CERTIF VARCHAR2(50),
+  ATTRIBUTE VARCHAR2(20),
+  PRIVATE_TAXNUMBER VARCHAR2(30),
+  LEGAL_TAXNUMBER VARCHAR2(30),
+  STATISTICS_CODE VARCHAR2(30),
+  LAW_ADDRESS VARCHAR2(200)
+);
+-- logins of the member system and their roles
+CREATE TABLE ts_global.ts_global_sys_login (
+  USERID NUMBER(10) PRIMARY KEY,
+  LOGINNAME VARCHAR2(50),
+  LOGINPWD VARCHAR2(100),
+  USERNAME VARCHAR2(100),
+  STATUS VARCHAR2(10),
+  END_DATE DATE,
+  RIGHT_GROUP_ID VARCHAR2(10),
+  WEB_RIGHT_ID VARCHAR2(10),
+  LEVEL_MASTERID VARCHAR2(20),
+  LEVEL_SECONDID VARCHAR2(20),
+  MODIFY_BY VARCHAR2(50),
+  MODIFY_DATE DATE,
+  MODIFY_PWD_DATE DATE
+);
+CREATE TABLE ts_global.ts_global_usr_usersinroles (
+  USERID NUMBER(10),
+  ROLEID VARCHAR2(10)
+);
+CREATE SEQUENCE ts_global.seq_sys_login START WITH 1;
+DELIMITER //
+-- a new login with its id from ts_global.seq_sys_login, and its role (UserManagement.addNewUser)
+CREATE PROCEDURE ts_global.addnewuser(
+  p_loginname VARCHAR2,  -- login name, kept in upper case
+  p_loginpwd VARCHAR2,   -- password as the caller stores it
+  p_username VARCHAR2,   -- the user's name
+  p_status VARCHAR2,     -- status
+  p_masterid VARCHAR2,   -- LEVEL_MASTERID
+  p_shopid VARCHAR2,     -- LEVEL_SECONDID, the shop
+  p_roleid VARCHAR2      -- role id in ts_global_usr_usersinroles
+) AS
+  v_userid NUMBER(10);
+BEGIN
+  SELECT ts_global.seq_sys_login.nextval INTO v_userid FROM dual;
+  INSERT INTO ts_global.ts_global_sys_login (USERID, LOGINNAME, LOGINPWD, USERNAME, STATUS, LEVEL_MASTERID, LEVEL_SECONDID)
+    VALUES (v_userid, UPPER(p_loginname), p_loginpwd, p_username, p_status, p_masterid, p_shopid);
+  INSERT INTO ts_global.ts_global_usr_usersinroles (USERID, ROLEID) VALUES (v_userid, p_roleid);
+END;
+//
+-- a login's detail row in ts_global_dis_infdetail (UserManagement.addNewUser_detail)
+CREATE PROCEDURE ts_global.add_newuser_detail(
+  p_id VARCHAR2,         -- DISTRIBUTOR_ID, the login name
+  p_telephone VARCHAR2,  -- TELEPHONE
+  p_mobile VARCHAR2,     -- MOBILE
+  p_email VARCHAR2,      -- EMAIL
+  p_postcode VARCHAR2,   -- POSTCODE
+  p_address VARCHAR2,    -- ADDRESS
+  p_created_by VARCHAR2  -- CREATED_BY, the operator
+) AS
+BEGIN
+  INSERT INTO ts_global.ts_global_dis_infdetail (DISTRIBUTOR_ID, TELEPHONE, MOBILE, EMAIL, POSTCODE, ADDRESS, CREATED_BY, CREATION_DATE)
+    VALUES (p_id, p_telephone, p_mobile, p_email, p_postcode, p_address, p_created_by, sysdate);
+END;
+//
+DELIMITER ;
 
 -- == DIMP: bonus system year-months, member views, bonus, orders, error orders ==
 
