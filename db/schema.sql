@@ -71,6 +71,78 @@ CREATE TABLE ts_realtime.rt_dis_calc (
 -- == UserManagement: logins, roles and member details ==
 
 -- == DIMP: bonus system year-months, member views, bonus, orders, error orders ==
+-- the bonus system's open year-months (yyyymm); the newest is the current one
+CREATE TABLE ts_bonus.ts_bonus_yearmonth (
+  YEARMONTH VARCHAR2(6) PRIMARY KEY
+);
+-- the members as the bonus run saw them, one row per member and year-month
+CREATE TABLE ts_bonus.view_dis_infmation (
+  YEARMONTH VARCHAR2(6),
+  DISTRIBUTOR_ID VARCHAR2(20),
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  SPONSOR_ID VARCHAR2(20),
+  SHOP_ID VARCHAR2(20)
+);
+-- a member's bonus totals of a year-month
+CREATE TABLE ts_bonus.view_bns_master (
+  YEARMONTH VARCHAR2(6),
+  DISTRIBUTOR_ID VARCHAR2(20),
+  SS NUMBER(14,2),
+  DS NUMBER(14,2),
+  SE NUMBER(14,2),
+  XBH NUMBER(14,2),
+  TB NUMBER(14,2)
+);
+-- a member's bonus detail: one row per bonus item, nation and member it comes from
+CREATE TABLE ts_bonus.view_bns_detail (
+  YEARMONTH VARCHAR2(6),
+  DISTRIBUTOR_ID VARCHAR2(20),
+  NATION_ID VARCHAR2(10),
+  BONUS_DESC VARCHAR2(20),
+  FROM_ID VARCHAR2(20),
+  AMOUNT NUMBER(14,2)
+);
+-- the bonus items' names, per nation and language
+CREATE TABLE ts_bonus.ts_bonus_item (
+  NATION_ID VARCHAR2(10),
+  BONUS_DESC VARCHAR2(20),
+  LANGUAGE_ID VARCHAR2(10),
+  BONUS_NAME VARCHAR2(100)
+);
+-- the orders of a year-month
+CREATE TABLE ts_bonus.view_ord (
+  YEARMONTH VARCHAR2(6),
+  ORDER_ID VARCHAR2(30),
+  DISTRIBUTOR_ID VARCHAR2(20),
+  PV NUMBER(14,2)
+);
+-- adjustments (TB) of a member's bonus
+CREATE TABLE ts_bonus.ts_bonus_tb (
+  YEARMONTH VARCHAR2(6),
+  DISTRIBUTOR_ID VARCHAR2(20),
+  TB NUMBER(14,2),
+  REMARK VARCHAR2(200)
+);
+-- the CN GZ rows of a member
+CREATE TABLE ts_bonus.ts_bonus_cn_gz (
+  YEARMONTH VARCHAR2(6),
+  DISTRIBUTOR_ID VARCHAR2(20),
+  GZ NUMBER(14,2)
+);
+-- orders written to a wrong member, reassigned by ErrorOrderService.SaveOrders
+CREATE TABLE ts_bonus.ts_bonus_ord_master_err (
+  OID VARCHAR2(30) PRIMARY KEY,
+  DISTRIBUTOR_ID VARCHAR2(20),
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  ORDERSORT_ID VARCHAR2(30),
+  STATUSID VARCHAR2(10),
+  MODIFY_YEARMONTH VARCHAR2(6),
+  MODIFY_BY VARCHAR2(50),
+  MODIFY_DATE DATE,
+  WRITE_YEARMONTH VARCHAR2(6),
+  SHOP_ID VARCHAR2(20)
+);
+
 
 -- == DistributorCN / DistributorService: member tables, network, ranks, placement advice ==
 
