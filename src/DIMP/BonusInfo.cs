@@ -1,11 +1,14 @@
 using System;
 using System.Data;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 
 namespace DIMP.DAL.BonusInfo
 {
     /// <summary>
     /// Members' bonus totals of one year-month, as VIEW_BNS_MASTER holds them.
     /// </summary>
+    [XmlSchemaProvider("GetDataTableSchema")]
     public class VIEW_BNS_MASTERDataTable : DataTable
     {
         public VIEW_BNS_MASTERDataTable()
@@ -17,6 +20,14 @@ namespace DIMP.DAL.BonusInfo
             Columns.Add("SE", typeof(decimal));
             Columns.Add("XBH", typeof(decimal));
             Columns.Add("TB", typeof(decimal));
+        }
+
+        /// <summary>
+        /// The SOAP schema of the table: a DataTable's, whose own schema travels with its rows.
+        /// </summary>
+        public static new XmlSchemaComplexType GetDataTableSchema(XmlSchemaSet schemaSet)
+        {
+            return DataTable.GetDataTableSchema(schemaSet);
         }
 
         public int Count
@@ -83,6 +94,7 @@ namespace DIMP.DAL.BonusInfo
     /// <summary>
     /// A member's bonus detail rows, as VIEW_BNS_DETAIL holds them.
     /// </summary>
+    [XmlSchemaProvider("GetDataTableSchema")]
     public class VIEW_BNS_DETAILDataTable : DataTable
     {
         public VIEW_BNS_DETAILDataTable()
@@ -93,6 +105,14 @@ namespace DIMP.DAL.BonusInfo
             Columns.Add("BONUS_DESC", typeof(string));
             Columns.Add("FROM_ID", typeof(string));
             Columns.Add("AMOUNT", typeof(decimal));
+        }
+
+        /// <summary>
+        /// The SOAP schema of the table: a DataTable's, whose own schema travels with its rows.
+        /// </summary>
+        public static new XmlSchemaComplexType GetDataTableSchema(XmlSchemaSet schemaSet)
+        {
+            return DataTable.GetDataTableSchema(schemaSet);
         }
     }
 }

@@ -1,11 +1,14 @@
 using System;
 using System.Data;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 
 namespace DIMP.DAL.OrderInfo
 {
     /// <summary>
     /// Orders of one year-month, as VIEW_ORD holds them.
     /// </summary>
+    [XmlSchemaProvider("GetDataTableSchema")]
     public class VIEW_ORDDataTable : DataTable
     {
         public VIEW_ORDDataTable()
@@ -14,6 +17,14 @@ namespace DIMP.DAL.OrderInfo
             Columns.Add("ORDER_ID", typeof(string));
             Columns.Add("DISTRIBUTOR_ID", typeof(string));
             Columns.Add("PV", typeof(decimal));
+        }
+
+        /// <summary>
+        /// The SOAP schema of the table: a DataTable's, whose own schema travels with its rows.
+        /// </summary>
+        public static new XmlSchemaComplexType GetDataTableSchema(XmlSchemaSet schemaSet)
+        {
+            return DataTable.GetDataTableSchema(schemaSet);
         }
     }
 }
