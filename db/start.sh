@@ -14,7 +14,7 @@ fi
 sql() { mariadb --no-defaults --socket="$SOCK" -uroot "$@"; }
 if ! sql -e 'select 1' >/dev/null 2>&1; then
   mariadbd --no-defaults --datadir="$DATA" --socket="$SOCK" --port="$PORT" --bind-address=127.0.0.1 \
-    --sql-mode=ORACLE --lower-case-table-names=1 "${USER_OPT[@]}" >"$DATA/server.log" 2>&1 &
+    --sql-mode=ORACLE --lower-case-table-names=1 --character-set-server=utf8mb4 "${USER_OPT[@]}" >"$DATA/server.log" 2>&1 &
   for _ in $(seq 60); do sql -e 'select 1' >/dev/null 2>&1 && break; sleep 1; done
 fi
 sql -e "CREATE USER IF NOT EXISTS 'beltelio'@'127.0.0.1' IDENTIFIED BY 'beltelio';

@@ -6,6 +6,7 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using BravolorGC;
+using DataAccessFact = BravolorGC.DataAccessFact;
 using System.Collections;
 
 namespace beltelio.distributor
