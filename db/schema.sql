@@ -145,7 +145,73 @@ CREATE TABLE ts_bonus.ts_bonus_ord_master_err (
 
 
 -- == DistributorCN / DistributorService: member tables, network, ranks, placement advice ==
+-- the ranks, lowest first: each rank's description and the PV a member needs for it
+CREATE TABLE veltenix_js_yshg.dis_rank (
+  RANK NUMBER(4) PRIMARY KEY,
+  DESCRIPTION VARCHAR2(50),
+  PV NUMBER(12,2)
+);
+-- the members' network standing as of YEARMONTH: rank and personal PV
+CREATE TABLE veltenix_js_yshg.dis_network (
+  DISTRIBUTOR_ID VARCHAR2(20) PRIMARY KEY,
+  YEARMONTH VARCHAR2(6),
+  RANK NUMBER(4),
+  PV NUMBER(12,2)
+);
+DELIMITER //
+-- Placement advice: breadth-first from p_id (a member id) down the placement tree
+-- (ts_global_dis_infmaster.placement_id), the nearest member with fewer than two members placed under
+-- it, ties to the smaller id; null for an unknown member.
+CREATE FUNCTION ts_js_week.find_best_pos_pl(p_id VARCHAR2) RETURN VARCHAR2 AS
+  v_pos VARCHAR2(20);
+BEGIN
+  WITH RECURSIVE tree (distributor_id, depth) AS (
+    SELECT distributor_id, 0 FROM ts_global.ts_global_dis_infmaster WHERE distributor_id = p_id
+    UNION ALL
+    SELECT m.distributor_id, t.depth + 1
+      FROM ts_global.ts_global_dis_infmaster m JOIN tree t ON m.placement_id = t.distributor_id
+  )
+  SELECT distributor_id INTO v_pos FROM tree t
+   WHERE (SELECT COUNT(*) FROM ts_global.ts_global_dis_infmaster c WHERE c.placement_id = t.distributor_id) < 2
+   ORDER BY depth, distributor_id LIMIT 1;
+  RETURN v_pos;
+EXCEPTION
+  WHEN NO_DATA_FOUND THEN RETURN NULL;
+END;
+//
+-- Placement advice: walks down from p_id (a member id), each time to the member placed under it with
+-- the smallest id, and gives the first one with fewer than two members placed under it; null for an
+-- unknown member.
+CREATE FUNCTION ts_js_week.find_best_pos_pl2(p_id VARCHAR2) RETURN VARCHAR2 AS
+  v_pos VARCHAR2(20);
+  v_next VARCHAR2(20);
+  v_count NUMBER;
+BEGIN
+  SELECT MAX(distributor_id) INTO v_pos FROM ts_global.ts_global_dis_infmaster WHERE distributor_id = p_id;
+  WHILE v_pos IS NOT NULL LOOP
+    SELECT COUNT(*), MIN(distributor_id) INTO v_count, v_next
+      FROM ts_global.ts_global_dis_infmaster WHERE placement_id = v_pos;
+    EXIT WHEN v_count < 2;
+    v_pos := v_next;
+  END LOOP;
+  RETURN v_pos;
+END;
+//
+DELIMITER ;
 
 -- == DistributionManagement: change log ==
+-- changes to a member's master row: what changed, old and new value, where the change came from, a
+-- remark, and the user and time it was made
+CREATE TABLE ts_global.ts_global_dis_changelog (
+  DISTRIBUTOR_ID VARCHAR2(20),
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  CHANGE_ITEM VARCHAR2(30),
+  OLD_VALUE VARCHAR2(100),
+  NEW_VALUE VARCHAR2(100),
+  COME_FROM VARCHAR2(50),
+  REMARK VARCHAR2(200),
+  CHANGED_BY VARCHAR2(50),
+  CHANGE_DATE DATE
+);
 
 -- == VELTENIX OrderServices: payments, sales, periods, nations, CRM ==
