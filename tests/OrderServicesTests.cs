@@ -27,7 +27,7 @@ namespace beltelio.Tests
         public void InsertTemp_RecordsPaymentGiftAndAbroadOrder()
         {
             Db.Exec("delete from veltenix_zx.base_payment_detail where payment_serial like 'VTP%'",
-                "delete from veltenix_zx.base_sales_master where payment_serial like 'VTP%'",
+                "delete from veltenix_zx.base_sales_master where payment_serial like 'VTP%' or cur_yearmonth='202612'",
                 "delete from dsys_extra.ds_period where org_id='CN001'",
                 "delete from ts_global.ts_global_dis_infmaster where distributor_id in ('VT002','VT003')",
                 "delete from ts_global.ts_global_dis_calinformation where distributor_id='VT001'",
