@@ -248,7 +248,151 @@ CREATE TABLE ts_bonus.ts_bonus_ord_master_err (
 
 
 -- == DistributorCN / DistributorService: member tables, network, ranks, placement advice ==
+-- the ranks, lowest first: each rank's description and the PV a member needs for it
+CREATE TABLE veltenix_js_yshg.dis_rank (
+  RANK NUMBER(4) PRIMARY KEY,
+  DESCRIPTION VARCHAR2(50),
+  PV NUMBER(12,2)
+);
+-- the members' network standing as of YEARMONTH: rank and personal PV
+CREATE TABLE veltenix_js_yshg.dis_network (
+  DISTRIBUTOR_ID VARCHAR2(20) PRIMARY KEY,
+  YEARMONTH VARCHAR2(6),
+  RANK NUMBER(4),
+  PV NUMBER(12,2)
+);
+DELIMITER //
+-- Placement advice: breadth-first from p_id (a member id) down the placement tree
+-- (ts_global_dis_infmaster.placement_id), the nearest member with fewer than two members placed under
+-- it, ties to the smaller id; null for an unknown member.
+CREATE FUNCTION ts_js_week.find_best_pos_pl(p_id VARCHAR2) RETURN VARCHAR2 AS
+  v_pos VARCHAR2(20);
+BEGIN
+  WITH RECURSIVE tree (distributor_id, depth) AS (
+    SELECT distributor_id, 0 FROM ts_global.ts_global_dis_infmaster WHERE distributor_id = p_id
+    UNION ALL
+    SELECT m.distributor_id, t.depth + 1
+      FROM ts_global.ts_global_dis_infmaster m JOIN tree t ON m.placement_id = t.distributor_id
+  )
+  SELECT distributor_id INTO v_pos FROM tree t
+   WHERE (SELECT COUNT(*) FROM ts_global.ts_global_dis_infmaster c WHERE c.placement_id = t.distributor_id) < 2
+   ORDER BY depth, distributor_id LIMIT 1;
+  RETURN v_pos;
+EXCEPTION
+  WHEN NO_DATA_FOUND THEN RETURN NULL;
+END;
+//
+-- Placement advice: walks down from p_id (a member id), each time to the member placed under it with
+-- the smallest id, and gives the first one with fewer than two members placed under it; null for an
+-- unknown member.
+CREATE FUNCTION ts_js_week.find_best_pos_pl2(p_id VARCHAR2) RETURN VARCHAR2 AS
+  v_pos VARCHAR2(20);
+  v_next VARCHAR2(20);
+  v_count NUMBER;
+BEGIN
+  SELECT MAX(distributor_id) INTO v_pos FROM ts_global.ts_global_dis_infmaster WHERE distributor_id = p_id;
+  WHILE v_pos IS NOT NULL LOOP
+    SELECT COUNT(*), MIN(distributor_id) INTO v_count, v_next
+      FROM ts_global.ts_global_dis_infmaster WHERE placement_id = v_pos;
+    EXIT WHEN v_count < 2;
+    v_pos := v_next;
+  END LOOP;
+  RETURN v_pos;
+END;
+//
+DELIMITER ;
 
 -- == DistributionManagement: change log ==
+-- changes to a member's master row: what changed, old and new value, where the change came from, a
+-- remark, and the user and time it was made
+CREATE TABLE ts_global.ts_global_dis_changelog (
+  DISTRIBUTOR_ID VARCHAR2(20),
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  CHANGE_ITEM VARCHAR2(30),
+  OLD_VALUE VARCHAR2(100),
+  NEW_VALUE VARCHAR2(100),
+  COME_FROM VARCHAR2(50),
+  REMARK VARCHAR2(200),
+  CHANGED_BY VARCHAR2(50),
+  CHANGE_DATE DATE
+);
 
 -- == VELTENIX OrderServices: payments, sales, periods, nations, CRM ==
+-- payments handed over by the outside sales system, one row per payment serial
+CREATE SEQUENCE veltenix_zx.seq_base_payment_detail;
+CREATE TABLE veltenix_zx.base_payment_detail (
+  OID NUMBER(10) PRIMARY KEY,
+  PAYMENT_SERIAL VARCHAR2(50),
+  PRODUCT_ID VARCHAR2(50),
+  PRODUCT_NAME VARCHAR2(200),
+  PRODUCT_PRICE NUMBER(12,2),
+  PRODUCT_PV NUMBER(12,2),
+  PRODUCT_BV NUMBER(12,2),
+  SPONSOR_ID VARCHAR2(20),
+  IDCARD VARCHAR2(30),
+  IS_USED VARCHAR2(1),
+  CREATEON DATE,
+  DISTRIBUTOR_ID VARCHAR2(20),
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  PAID_IN NUMBER(12,2),
+  DISTRIBUTOR_PHONE VARCHAR2(30),
+  ZENGPIN_NAME VARCHAR2(200),
+  INSERT_PERIOD VARCHAR2(6),
+  TOSALE_PERIOD VARCHAR2(6),
+  IS_SENTPRESENT NUMBER(1),
+  TOSALE_TIME DATE,
+  NATION_CODE VARCHAR2(10)
+);
+-- sales rows (gift and abroad orders) made from the payments
+CREATE SEQUENCE veltenix_zx.seq_base_sales_master;
+CREATE TABLE veltenix_zx.base_sales_master (
+  OID NUMBER(10) PRIMARY KEY,
+  ORDER_ID VARCHAR2(30),
+  DISTRIBUTOR_ID VARCHAR2(20),
+  SPONSOR_ID VARCHAR2(20),
+  TOTAL_PV NUMBER(12,2),
+  TOTAL_BV NUMBER(12,2),
+  TOTAL_LOCAL NUMBER(12,2),
+  CUR_YEARMONTH VARCHAR2(6),
+  PAYMENT_SERIAL VARCHAR2(50),
+  CREATEON DATE,
+  CREATEUSERID VARCHAR2(20),
+  CREATEBY VARCHAR2(50),
+  SHOP_ID VARCHAR2(20),
+  DISTRIBUTOR_NAME VARCHAR2(100),
+  SPONSOR_NAME VARCHAR2(100),
+  TYPEID NUMBER(2),
+  STATUSID NUMBER(2),
+  PAID_IN NUMBER(12,2),
+  DISCOUNT NUMBER(12,2),
+  SPONSOR_IDCARD VARCHAR2(30),
+  DISTRIBUTOR_IDCARD VARCHAR2(30),
+  DISTRIBUTOR_PHONE VARCHAR2(30),
+  GJ VARCHAR2(10),
+  MODIFY_YEARMONTH VARCHAR2(6),
+  ZENGPIN_NAME VARCHAR2(200)
+);
+-- the sales system's business periods
+CREATE TABLE dsys_extra.ds_period (
+  PERIOD_ID VARCHAR2(6),
+  ORG_ID VARCHAR2(10),
+  PERIOD_TYPE_ID NUMBER(2),
+  BEGIN_DATE DATE,
+  END_DATE DATE
+);
+-- nation codes and their ids
+CREATE TABLE ts_global.ts_global_sys_nation (
+  ID NUMBER(10) PRIMARY KEY,
+  NATION_ID VARCHAR2(10)
+);
+-- the CRM's persons (FTCRM)
+CREATE TABLE datatalk_cn.distrobutor_ex (
+  CUSTNO VARCHAR2(20),
+  INTERFNO VARCHAR2(20),
+  CUSTNAME VARCHAR2(100),
+  IDNO VARCHAR2(30),
+  POSTNO VARCHAR2(10),
+  ADDRESS VARCHAR2(200),
+  MOBILE VARCHAR2(20),
+  PARENTMRID VARCHAR2(20)
+);
