@@ -30,6 +30,10 @@ namespace beltelio
         [SoapHeader("userSOAPHeader")]
         public void ChangeName(String DisID, String OldNmae,String NewName,String ComeFrom)
         {
+            if (!userSOAPHeader.IsValidUser("DistributionManagement"))
+            {
+                throw new Exception("未通过安全验证");
+            }
             SysInitinst.UserID = userSOAPHeader.UserName;
             publicBLL.changeName(DisID, OldNmae, NewName, ComeFrom);
             publicBLL.Commit();
@@ -39,6 +43,10 @@ namespace beltelio
         [SoapHeader("userSOAPHeader")]
         public void ChangeShopID(String DisID,String DisName, String oldShop, String newShop,String ComeFrom)
         {
+            if (!userSOAPHeader.IsValidUser("DistributionManagement"))
+            {
+                throw new Exception("未通过安全验证");
+            }
             SysInitinst.UserID = userSOAPHeader.UserName;
             publicBLL.changeShopID(DisID, DisName, oldShop, newShop, ComeFrom,"",true);
             publicBLL.Commit();
