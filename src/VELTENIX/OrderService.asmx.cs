@@ -326,10 +326,14 @@ values
                 //查询流水表查看
                 string find_pay_sql = "select count(oid) from veltenix_zx.base_payment_detail t where t.payment_serial=:serial";
                 oconn.Open();
-                cmdca = new OracleCommand(find_pay_sql, oconn);
-                cmdca.Parameters.Add(new OracleParameter("serial", serial));
-                int payExist = Convert.ToInt32(cmdca.ExecuteScalar());
-                oconn.Close();
+                int payExist;
+                try
+                {
+                    cmdca = new OracleCommand(find_pay_sql, oconn);
+                    cmdca.Parameters.Add(new OracleParameter("serial", serial));
+                    payExist = Convert.ToInt32(cmdca.ExecuteScalar());
+                }
+                finally { oconn.Close(); }
                 if (payExist > 0)
                 { return table; }
                 else return null;
@@ -480,11 +484,9 @@ values
                 da.Fill(disTable);
                 return disTable;
             }
-            catch (Exception ee)
+            catch (Exception)
             {
-                DataTable errortable = new DataTable();
-                errortable.TableName = "errorTable";
-                return errortable;
+                throw;
             }
         }
 
@@ -505,9 +507,9 @@ where t.distributor_id=:dis_code";
                 if (disTable.Rows.Count == 1) return disTable.Rows[0];
                 return null;
             }
-            catch (Exception ee)
+            catch (Exception)
             {
-                return null;
+                throw;
             }
         }
         #endregion
