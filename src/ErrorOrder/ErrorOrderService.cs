@@ -258,10 +258,11 @@ namespace beltelio.ErrorOrder
                 OracleDataAdapter da = new OracleDataAdapter(cmd);
                 DataSet ds = new DataSet();
                 da.Fill(ds);
-                // Rows[0] throws when no row matches, and the catch below turns that into null.
+                // Rows[0] throws when no row matches, and the catch below turns that into null;
+                // a database error reaches the caller.
                 return ds.Tables[0].Rows[0];
             }
-            catch (System.Exception)
+            catch (System.IndexOutOfRangeException)
             {
                 // 返回空
                 return null;

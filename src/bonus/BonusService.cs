@@ -51,8 +51,7 @@ namespace beltelio.bonus
                 {
                     fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
                     VIEW_BNS_MASTERDataTable dt = fun.Inf.BonusMInfo(DistributorID);
-                    // Null is returned both when there are no rows and on any exception, so
-                    // callers cannot tell "no bonus" apart from a failure.
+                    // Null means no bonus; a failure reaches the caller as an exception.
                     if (dt == null || dt.Count == 0) return null;
                     VIEW_BNS_MASTERRow rw = dt[0];
                     // The fixed order is id, SS, DS, SE, XBH, TB, and clients read these by index.
@@ -67,7 +66,7 @@ namespace beltelio.bonus
                 }
                 catch (Exception)
                 {
-                    return null;
+                    throw;
                 }
             }
             else

@@ -120,7 +120,7 @@ namespace beltelio.distributor
                 }
                 catch (Exception)
                 {
-                    return null;
+                    throw;
                 }
             }
             else
