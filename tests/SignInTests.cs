@@ -4,7 +4,7 @@ namespace beltelio.Tests
 {
     public class SignInTests
     {
-        /// <summary>Job 1: the signed-in user passes the header check, a wrong password is refused.</summary>
+        /// <summary>The signed-in user passes the header check, a wrong password is refused.</summary>
         [Fact]
         public void HeaderCheckPassesSignedInUserOnly()
         {
