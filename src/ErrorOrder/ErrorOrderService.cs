@@ -66,7 +66,7 @@ namespace beltelio.ErrorOrder
                     queryData YearMonthD = new queryData();
                     // The lookup runs against the current system year-month, not one the caller
                     // chooses.
-                    string Ymonth = YearMonthD.SystemYearMonth()[0].ToString();
+                    string Ymonth = YearMonthD.SystemYearMonth()[0];
                     fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
                     DataRow dr = fun.Inf.baseDisInfoReal(distributor_id, true);
 
@@ -191,7 +191,7 @@ namespace beltelio.ErrorOrder
             try
             {
                 queryData YearMonthD = new queryData();
-                string Ymonth =YearMonthD.SystemYearMonth()[0].ToString();
+                string Ymonth =YearMonthD.SystemYearMonth()[0];
                 fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
                 VIEW_DIS_INFMATIONRow DisInfRow = fun.Inf.baseDisInfo(distributorID, true);
 
@@ -235,7 +235,7 @@ namespace beltelio.ErrorOrder
             string write_yearmonth = OrderRow["WRITE_YEARMONTH"].ToString();
             queryData YearMonthD = new queryData();
 
-            if (YearMonthD.SystemYearMonth()[0].ToString() == write_yearmonth)
+            if (YearMonthD.SystemYearMonth()[0] == write_yearmonth)
             {
                 return true;
             }
@@ -280,8 +280,6 @@ namespace beltelio.ErrorOrder
             // Returns the organisation units this user holds under PermissionItemScopeCode.
             DataTable dt = AppPermissionService.Instance.PermissionService.GetOrganizeDTByPermission(userSOAPHeader.UserInfo, userSOAPHeader.UserInfo.Id, PermissionItemScopeCode);
 
-
-            DataTable tmpDt = dt.Clone();
 
             List<String> ShopLists = new List<string>();
 

@@ -176,7 +176,7 @@ namespace beltelio.UserManagement
                 string[,] cmds = new string[1, 6];
                 cmds[0, 0] = UserStatus;
                 cmds[0, 1] = MASTERID;
-                cmds[0, 2] = ShopID; ;
+                cmds[0, 2] = ShopID;
                 cmds[0, 3] = UserName;
                 cmds[0, 4] = enddate;
                 cmds[0, 5] = LoginName.Trim().ToUpper();

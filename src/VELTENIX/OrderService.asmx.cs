@@ -67,8 +67,7 @@ values
                 /* 处理国家名称字段 */
                 string op_gj = "1";
                 string op_message = "";
-                double localPrice = 0;
-                localPrice = this.GetLocalByPrice(product_price);
+                double localPrice = this.GetLocalByPrice(product_price);
                 #region 根据金额设置是否赠品
                 if (localPrice > 0)
                 {
@@ -177,7 +176,7 @@ values
                         OracleCommand insertcom = new OracleCommand(insSql_Present, oconn);
                         insertcom.Transaction = ott;
                         OracleParameter[] ins_parameters = { 
-                                                     new OracleParameter("v_payment_serial",payment_serial.ToString().ToUpper()),
+                                                     new OracleParameter("v_payment_serial",payment_serial.ToUpper()),
                                                      new OracleParameter("v_order_id",getMaxOrderID(insert_period, op_shopid.ToUpper(),ott)),
                                                      new OracleParameter("v_distributor_id",distributor_id),
                                                      new OracleParameter("v_sponsor_id",sponsor_id),
@@ -195,7 +194,7 @@ values
                                                      new OracleParameter("v_PAID_IN",paid_in),
                                                      new OracleParameter ("v_DISCOUNT","0"),
                                                      new OracleParameter("sponsor_IDCARD",""),
-                                                     new OracleParameter("distributor_IDCARD",idcard.Trim().ToString()),
+                                                     new OracleParameter("distributor_IDCARD",idcard.Trim()),
                                                      new OracleParameter("DISTRIBUTOR_PHONE",distributor_phone),
                                                      new OracleParameter("GJ",op_gj),
                                                      new OracleParameter("zengpin_name",zengpin_name)
@@ -235,14 +234,14 @@ values
                                                                            new OracleParameter("v_cur_yearmonth",insert_period),
                                                                            new OracleParameter("v_createuserid",""),
                                                                            new OracleParameter("v_createby","Auto_Abroad"),
-                                                                           new OracleParameter("v_shop_id",op_shopid.ToString().ToUpper()),
+                                                                           new OracleParameter("v_shop_id",op_shopid.ToUpper()),
                                                                            new OracleParameter("v_PAID_IN",paid_in),
                                                                            new OracleParameter ("v_DISCOUNT",""),
                                                                            new OracleParameter("sponsor_IDCARD",""),
                                                                            new OracleParameter("distributor_IDCARD",idcard),
                                                                            new OracleParameter("DISTRIBUTOR_PHONE",distributor_phone),
                                                                            new OracleParameter("GJ",op_gj),
-                                                                     (boldrow)?new OracleParameter("v_myearmonth",insert_period+""):new OracleParameter("v_myearmonth","") 
+                                                                     (boldrow)?new OracleParameter("v_myearmonth",insert_period):new OracleParameter("v_myearmonth","") 
                                                                   };
                         OracleCommand insertSalesCmd = new OracleCommand(insSql_Abroad, oconn);
                         insertSalesCmd.Transaction = ott;
@@ -284,8 +283,7 @@ values
             nation_cmd.Parameters.Add(new OracleParameter("nation_id", (object)nation_id ?? DBNull.Value));
             object gj_exist = nation_cmd.ExecuteScalar();
             if (gj_exist == null || gj_exist == DBNull.Value) throw new Exception("不可识别的国家码");
-            string gj_id = gj_exist.ToString();
-            return gj_id;
+            return gj_exist.ToString();
         }
         /// <summary>
         /// 根据金额的不同获取对应的本币价格

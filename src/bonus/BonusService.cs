@@ -91,8 +91,7 @@ namespace beltelio.bonus
                 fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
                 try
                 {
-                    DataSet myDS = fun.Inf.DisInfoConfig(DistributorID);
-                    return myDS;
+                    return fun.Inf.DisInfoConfig(DistributorID);
                 }
                 catch (Exception)
                 {
@@ -210,8 +209,7 @@ namespace beltelio.bonus
                 fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
                 try
                 {
-                    VIEW_BNS_MASTERDataTable dt = fun.Inf.BonusMInfo(DistributorID);
-                    return dt;
+                    return fun.Inf.BonusMInfo(DistributorID);
                 }
                 catch (Exception)
                 {
@@ -239,8 +237,7 @@ namespace beltelio.bonus
                 fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
                 try
                 {
-                    VIEW_BNS_DETAILDataTable dt = fun.Inf.BonusDCount(DistributorID);
-                    return dt;
+                    return fun.Inf.BonusDCount(DistributorID);
                 }
                 catch (Exception)
                 {

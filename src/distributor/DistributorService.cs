@@ -50,9 +50,7 @@ namespace beltelio.distributor
         /// </summary>
         private DataRow DisPersonalInfo(string DistributorID)
         {
-            DataTable dt = oraDataAccess.getTable("select DISTRIBUTOR_ID, TELEPHONE, MOBILE, EMAIL, POSTCODE, ADDRESS, BANK_PROVINCE, SIGNUP_DATE, FALLIN_DATE, ID_NUMBER, RACE, FAX,DRIVER_LICENSE_NUMBER, PASSPORT_NUMBER,BIRTHDAY, SPOUSE_ID, SPOUSE_NAME,   SPOUSE_BIRTHDAY, POSTADDRESS, SEX, ADDRESS1, BANK_CITY, AGE, INCOME, DEGREE, SPOUSE_VOCATION, SPOUSE_DEGREE, DISTRIBUTOR_VOCATION,  SPOUSE_SEX, TAX_CODE, CUR_YEARMONTH,CREATED_BY, BANKACCOUNT, BANKNAME,CREATION_DATE,SIGNUP_STATE,GETCARD,PRIVATE_CERTIF,LEGAL_CERTIF,ATTRIBUTE,PRIVATE_TAXNUMBER,LEGAL_TAXNUMBER,STATISTICS_CODE,LAW_ADDRESS from TS_GLOBAL.TS_GLOBAL_DIS_INFDETAIL where rownum<7");
-            DataRow dr = oraDataAccess.singleRow("select DISTRIBUTOR_ID, TELEPHONE, MOBILE, EMAIL, POSTCODE, ADDRESS, BANK_PROVINCE, SIGNUP_DATE, FALLIN_DATE, ID_NUMBER, RACE, FAX,DRIVER_LICENSE_NUMBER, PASSPORT_NUMBER,BIRTHDAY, SPOUSE_ID, SPOUSE_NAME,   SPOUSE_BIRTHDAY, POSTADDRESS, SEX, ADDRESS1, BANK_CITY, AGE, INCOME, DEGREE, SPOUSE_VOCATION, SPOUSE_DEGREE, DISTRIBUTOR_VOCATION,  SPOUSE_SEX, TAX_CODE, CUR_YEARMONTH,CREATED_BY, BANKACCOUNT, BANKNAME,CREATION_DATE,SIGNUP_STATE,GETCARD,PRIVATE_CERTIF,LEGAL_CERTIF,ATTRIBUTE,PRIVATE_TAXNUMBER,LEGAL_TAXNUMBER,STATISTICS_CODE,LAW_ADDRESS from TS_GLOBAL.TS_GLOBAL_DIS_INFDETAIL where DISTRIBUTOR_ID='" + (DistributorID ?? "").Replace("'", "''") + "'");
-            return dr;
+            return oraDataAccess.singleRow("select DISTRIBUTOR_ID, TELEPHONE, MOBILE, EMAIL, POSTCODE, ADDRESS, BANK_PROVINCE, SIGNUP_DATE, FALLIN_DATE, ID_NUMBER, RACE, FAX,DRIVER_LICENSE_NUMBER, PASSPORT_NUMBER,BIRTHDAY, SPOUSE_ID, SPOUSE_NAME,   SPOUSE_BIRTHDAY, POSTADDRESS, SEX, ADDRESS1, BANK_CITY, AGE, INCOME, DEGREE, SPOUSE_VOCATION, SPOUSE_DEGREE, DISTRIBUTOR_VOCATION,  SPOUSE_SEX, TAX_CODE, CUR_YEARMONTH,CREATED_BY, BANKACCOUNT, BANKNAME,CREATION_DATE,SIGNUP_STATE,GETCARD,PRIVATE_CERTIF,LEGAL_CERTIF,ATTRIBUTE,PRIVATE_TAXNUMBER,LEGAL_TAXNUMBER,STATISTICS_CODE,LAW_ADDRESS from TS_GLOBAL.TS_GLOBAL_DIS_INFDETAIL where DISTRIBUTOR_ID='" + (DistributorID ?? "").Replace("'", "''") + "'");
         }
 
 
@@ -214,8 +212,7 @@ namespace beltelio.distributor
                 ArrayList list = new ArrayList();
                 list.Add(DisID);
                 string sql = "select ts_js_week.find_best_pos_pl(:p0) from dual";
-                string BestPos = oraDataAccess.SingleReturn(sql, list);
-                return BestPos;
+                return oraDataAccess.SingleReturn(sql, list);
             }
             else
             {
@@ -233,8 +230,7 @@ namespace beltelio.distributor
                 list.Add(DisID);
 
                 string sql = "select ts_js_week.find_best_pos_pl2(:p0) from dual";
-                string BestPos = oraDataAccess.SingleReturn(sql, list);
-                return BestPos;
+                return oraDataAccess.SingleReturn(sql, list);
             }
             else
             {
