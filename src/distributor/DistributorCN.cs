@@ -133,7 +133,7 @@ namespace beltelio.distributor
 
                     return ret;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
