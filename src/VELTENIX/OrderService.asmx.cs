@@ -471,21 +471,14 @@ values
         public DataTable GetSponsorInfo_ByCode(string spo_code,OracleTransaction otc)
         {
             string sqlExistSponsor = @"select * from ts_global.ts_global_dis_infmaster t where t.distributor_id=:dis_code";
-            try
-            {
-                DataTable disTable = new DataTable();
-                disTable.TableName = "disinfo";
-                OracleCommand cmd1 = new OracleCommand(sqlExistSponsor, oconn);
-                cmd1.Transaction = otc;
-                cmd1.Parameters.Add(new OracleParameter("dis_code", spo_code));
-                OracleDataAdapter da = new OracleDataAdapter(cmd1);
-                da.Fill(disTable);
-                return disTable;
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            DataTable disTable = new DataTable();
+            disTable.TableName = "disinfo";
+            OracleCommand cmd1 = new OracleCommand(sqlExistSponsor, oconn);
+            cmd1.Transaction = otc;
+            cmd1.Parameters.Add(new OracleParameter("dis_code", spo_code));
+            OracleDataAdapter da = new OracleDataAdapter(cmd1);
+            da.Fill(disTable);
+            return disTable;
         }
 
         public DataRow GetDistributorByCode_tsglobal(string dis_code, OracleTransaction otc)
@@ -493,22 +486,15 @@ values
             string sqlExistSponsor = @"select distributor_id,distributor_name,sponsor_id,xj,nation_id,shop_id,GJ from
             ts_global.ts_global_dis_calinformation t
 where t.distributor_id=:dis_code";
-            try
-            {
-                DataTable disTable = new DataTable();
-                disTable.TableName = "disinfo";
-                OracleCommand cmd1 = new OracleCommand(sqlExistSponsor, oconn);
-                cmd1.Transaction = otc;
-                cmd1.Parameters.Add(new OracleParameter("dis_code", dis_code));
-                OracleDataAdapter da = new OracleDataAdapter(cmd1);
-                da.Fill(disTable);
-                if (disTable.Rows.Count == 1) return disTable.Rows[0];
-                return null;
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            DataTable disTable = new DataTable();
+            disTable.TableName = "disinfo";
+            OracleCommand cmd1 = new OracleCommand(sqlExistSponsor, oconn);
+            cmd1.Transaction = otc;
+            cmd1.Parameters.Add(new OracleParameter("dis_code", dis_code));
+            OracleDataAdapter da = new OracleDataAdapter(cmd1);
+            da.Fill(disTable);
+            if (disTable.Rows.Count == 1) return disTable.Rows[0];
+            return null;
         }
         #endregion
         #region 查询订单编号

@@ -47,27 +47,20 @@ namespace beltelio.bonus
             // caller gets an exception rather than null.
             if (userSOAPHeader.IsValidUser("bonus"))
             {
-                try
-                {
-                    fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
-                    VIEW_BNS_MASTERDataTable dt = fun.Inf.BonusMInfo(DistributorID);
-                    // Null means no bonus; a failure reaches the caller as an exception.
-                    if (dt == null || dt.Count == 0) return null;
-                    VIEW_BNS_MASTERRow rw = dt[0];
-                    // The fixed order is id, SS, DS, SE, XBH, TB, and clients read these by index.
-                    string[] ret = new string[6];
-                    ret[0] = rw.DISTRIBUTOR_ID;
-                    ret[1] = rw.SS.ToString();
-                    ret[2] = rw.DS.ToString();
-                    ret[3] = rw.SE.ToString();
-                    ret[4] = rw.XBH.ToString();
-                    ret[5] = rw.TB.ToString();
-                    return ret;
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
+                VIEW_BNS_MASTERDataTable dt = fun.Inf.BonusMInfo(DistributorID);
+                // Null means no bonus; a failure reaches the caller as an exception.
+                if (dt == null || dt.Count == 0) return null;
+                VIEW_BNS_MASTERRow rw = dt[0];
+                // The fixed order is id, SS, DS, SE, XBH, TB, and clients read these by index.
+                string[] ret = new string[6];
+                ret[0] = rw.DISTRIBUTOR_ID;
+                ret[1] = rw.SS.ToString();
+                ret[2] = rw.DS.ToString();
+                ret[3] = rw.SE.ToString();
+                ret[4] = rw.XBH.ToString();
+                ret[5] = rw.TB.ToString();
+                return ret;
             }
             else
             {

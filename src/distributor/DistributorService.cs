@@ -101,25 +101,18 @@ namespace beltelio.distributor
         {
             if (userSOAPHeader.IsValidUser("distributor.DistributorInfo"))
             {
-                try
-                {
-                    fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
-                    DataRow dr = fun.Inf.baseDisInfoReal(DistributorID, true);
-                    if (dr == null) return null;
-                    string[] strinfo = new string[7];
-                    strinfo[0] = dr["DISTRIBUTOR_ID"].ToString();
-                    strinfo[1] = dr["DISTRIBUTOR_NAME"].ToString();
-                    strinfo[2] = dr["XJ"].ToString();
-                    strinfo[3] = dr["XJ_RX"].ToString();
-                    strinfo[4] = dr["SPONSOR_ID"].ToString();
-                    strinfo[5] = dr["SPONSOR_NAME"].ToString();
-                    strinfo[6] = dr["SHOP_ID"].ToString();
-                    return strinfo;
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                fun = new BaseFunction(Ymonth, userSOAPHeader.UserInfo);
+                DataRow dr = fun.Inf.baseDisInfoReal(DistributorID, true);
+                if (dr == null) return null;
+                string[] strinfo = new string[7];
+                strinfo[0] = dr["DISTRIBUTOR_ID"].ToString();
+                strinfo[1] = dr["DISTRIBUTOR_NAME"].ToString();
+                strinfo[2] = dr["XJ"].ToString();
+                strinfo[3] = dr["XJ_RX"].ToString();
+                strinfo[4] = dr["SPONSOR_ID"].ToString();
+                strinfo[5] = dr["SPONSOR_NAME"].ToString();
+                strinfo[6] = dr["SHOP_ID"].ToString();
+                return strinfo;
             }
             else
             {
