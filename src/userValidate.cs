@@ -17,7 +17,7 @@ namespace beltelio
         /// <summary>
         /// 验证用户使用许可
         /// </summary>
-        public bool IsValidUser(string Moudle)
+        public bool IsValidUser(string Module)
         {
             BaseSystemInfo.ConfigurationFrom = ConfigurationCategory.File;
             BaseConfiguration.GetSetting();
@@ -30,8 +30,8 @@ namespace beltelio
             //添加用户负责的所有机构
             if (msg.Equals(StatusCode.OK.ToString()))
             {
-                string moudleName = "Resource.ManagePermission";
-                DataTable maxOrganizeIdShopByUser = ServiceManager.Instance.PermissionService.GetMaxOrganizeIdShopByUser(userInfo, userInfo.Id, moudleName);
+                string moduleName = "Resource.ManagePermission";
+                DataTable maxOrganizeIdShopByUser = ServiceManager.Instance.PermissionService.GetMaxOrganizeIdShopByUser(userInfo, userInfo.Id, moduleName);
                 DataTable roleDT = ServiceManager.Instance.UserService.GetRoleDT(userInfo, userInfo.Id);
                 OrganizeMsg[] om = new OrganizeMsg[maxOrganizeIdShopByUser.Rows.Count];
                 for (int i = 0; i < maxOrganizeIdShopByUser.Rows.Count; i++)

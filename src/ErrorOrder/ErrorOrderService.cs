@@ -82,9 +82,9 @@ namespace beltelio.ErrorOrder
                     }
 
                 }
-                catch (OracleException Oracle)
+                catch (OracleException oracleEx)
                 {
-                    return "error:" + Oracle.Message;
+                    return "error:" + oracleEx.Message;
                 }
                 catch (System.Exception ex)
                 {
@@ -141,12 +141,12 @@ namespace beltelio.ErrorOrder
             
                     try
                     {
-                        int test = cmd.ExecuteNonQuery();
+                        int updated = cmd.ExecuteNonQuery();
          
                         // The commit happens only when exactly one row was updated, so an unknown
                         // oid or a duplicated oid leaves the table as it was and returns
                         // "fail:updating".
-                        if (test == 1)
+                        if (updated == 1)
                         {
                             tran.Commit();
                             strSQL = "success";

@@ -57,9 +57,9 @@ values
             string op_shopid = "";
             try
             {
-                DataTable dttt_current = GetCurrentPeriod("CN001", DateTime.Now,ott);
-                if (dttt_current == null || dttt_current.Rows.Count == 0) throw new Exception("业绩系统未设置业务周期");
-                string insert_period = dttt_current.Rows[0]["PERIOD_ID"].ToString();
+                DataTable dt_current = GetCurrentPeriod("CN001", DateTime.Now,ott);
+                if (dt_current == null || dt_current.Rows.Count == 0) throw new Exception("业绩系统未设置业务周期");
+                string insert_period = dt_current.Rows[0]["PERIOD_ID"].ToString();
 
                 bool is_find_distributor = false;
                 bool is_inLand = false;
@@ -93,8 +93,8 @@ values
                 else
                 {
                     string op_shopid_que = shop_id_dt.Rows[0]["SHOP_ID"].ToString();
-                    DataRow dt__transfer = GetDistributorByCode_tsglobal(distributor_id,ott);//查询数据库再根据地区设置境内境外
-                    if (null == dt__transfer)
+                    DataRow dt_transfer = GetDistributorByCode_tsglobal(distributor_id,ott);//查询数据库再根据地区设置境内境外
+                    if (null == dt_transfer)
                     {
                         is_find_distributor = true;//找到
                         #region 判断进货会员在TS_GLOBAL的地址信息，若是inland，则按照原样填写，否则特殊处理
@@ -127,14 +127,14 @@ values
                             is_find_distributor = true;//找到
                             is_inLand = true;
                             is_fromOut = false;
-                            op_gj = dt__transfer["GJ"].ToString();
-                            op_shopid = dt__transfer["SHOP_ID"].ToString();
+                            op_gj = dt_transfer["GJ"].ToString();
+                            op_shopid = dt_transfer["SHOP_ID"].ToString();
                         }
                         else
                         {
                             is_find_distributor = true;//找到
                             double op_xj = 0;
-                            double.TryParse(dt__transfer["xj"].ToString(), out op_xj);
+                            double.TryParse(dt_transfer["xj"].ToString(), out op_xj);
                             if(op_xj>6) is_fromOut = false;                            
                         }                     
                     }
@@ -146,7 +146,7 @@ values
                     #region 先将数据插入处理流水号表  插入成功即认为处理完
                     OracleCommand payment_inscom = new OracleCommand(insSql_Payment, oconn);
                     payment_inscom.Transaction = ott;
-                    OracleParameter[] payment_ins_payaram = { 
+                    OracleParameter[] payment_ins_parameters = { 
                                                          new OracleParameter("payment_serial",payment_serial),
                                                          new OracleParameter("product_id",product_id),
                                                          new OracleParameter("product_name",product_name), 
@@ -164,9 +164,9 @@ values
                                                          new OracleParameter("nation_code",nation_code)
                                                          
                                                      };
-                    foreach (OracleParameter paraa in payment_ins_payaram)
+                    foreach (OracleParameter para in payment_ins_parameters)
                     {
-                        payment_inscom.Parameters.Add(paraa);//使用参数形式赋值
+                        payment_inscom.Parameters.Add(para);//使用参数形式赋值
                     }
                     op_message = payment_inscom.ExecuteNonQuery().ToString();
                     #endregion
@@ -407,13 +407,13 @@ values
             }
             catch (Exception ee)
             {
-                DataTable kera = new DataTable();
-                kera.Columns.Add("ee");
-                kera.TableName = "errorTable";
-                DataRow drow2 = kera.NewRow();
-                drow2[0] = ee.Message;
-                kera.Rows.Add(drow2);
-                return kera;
+                DataTable errorTable = new DataTable();
+                errorTable.Columns.Add("ee");
+                errorTable.TableName = "errorTable";
+                DataRow errorRow = errorTable.NewRow();
+                errorRow[0] = ee.Message;
+                errorTable.Rows.Add(errorRow);
+                return errorTable;
             }
         }
 
@@ -507,10 +507,10 @@ where t.distributor_id=:dis_code";
             odc.Transaction = otc;
             odc.Parameters.Add(new OracleParameter("period", period));
             odc.Parameters.Add(new OracleParameter("shopid", shopid));
-            object reces = odc.ExecuteScalar();
-            if (reces.ToString() == "") return orderid + "0001";
+            object maxOrderNo = odc.ExecuteScalar();
+            if (maxOrderNo.ToString() == "") return orderid + "0001";
             else
-                return orderid + string.Format("{0:D4}", Convert.ToInt32(reces) + 1);
+                return orderid + string.Format("{0:D4}", Convert.ToInt32(maxOrderNo) + 1);
         }
         #endregion
 
@@ -524,12 +524,12 @@ where t.distributor_id=:dis_code";
         public DataTable GetCurrentPeriod(string OrgId, DateTime DateTimeNow,OracleTransaction otc)
         {
             DataTable dtPeriod = new DataTable();
-            string Datatableql = @"SELECT * FROM dsys_extra.DS_PERIOD T WHERE T.ORG_ID=:OrgId AND :DateTimeNow BETWEEN T.BEGIN_DATE AND T.END_DATE AND T.PERIOD_TYPE_ID = 1";
+            string periodSql = @"SELECT * FROM dsys_extra.DS_PERIOD T WHERE T.ORG_ID=:OrgId AND :DateTimeNow BETWEEN T.BEGIN_DATE AND T.END_DATE AND T.PERIOD_TYPE_ID = 1";
             OracleParameter[] pars = {
                                          new OracleParameter("OrgId",OrgId), 
                                          new OracleParameter("DateTimeNow",OracleType.DateTime){Value=DateTimeNow.ToString("yyyy-MM-dd")}
                                      };
-            OracleDataAdapter odda = new OracleDataAdapter(Datatableql, oconn);
+            OracleDataAdapter odda = new OracleDataAdapter(periodSql, oconn);
             odda.SelectCommand.Transaction = otc;
             foreach(OracleParameter op in pars)
             odda.SelectCommand.Parameters.Add(op);
